@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
@@ -125,6 +126,18 @@ namespace Aoe2fix.Tests
             finally
             {
                 Environment.SetEnvironmentVariable("PATH", path);
+            }
+        }
+
+        [Fact]
+        public void LinkHandsTheMakersAddressToTheBrowser()
+        {
+            using (FormMain form = new FormMain())
+            {
+                form.Show();
+                LinkLabel link = (LinkLabel)form.Controls["lblVisit"];
+                typeof(LinkLabel).GetMethod("OnLinkClicked", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(link, new object[] { new LinkLabelLinkClickedEventArgs(link.Links[0]) });
+                Assert.Equal(new string[] { "http://cn.torsabex.example" }, File.ReadAllLines(log));
             }
         }
     }
