@@ -153,7 +153,7 @@ namespace Aoe2fix
             }
         }
 
-        private void ReOpeneFolder()
+        private void ReOpenFolder()
         {
             Shell32.Shell shell = new Shell32.ShellClass();
 
@@ -199,7 +199,7 @@ namespace Aoe2fix
                 {
                     System.Windows.Forms.MessageBox.Show("游戏补丁执行失败！", "错误");
                 }
-                ReOpeneFolder();
+                ReOpenFolder();
 
             }
             finally
