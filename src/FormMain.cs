@@ -22,10 +22,8 @@ namespace Aoe2fix
             base.Dispose(disposing);
         }
 
-        //define private field controls
         private System.Windows.Forms.Button btnStart;
         private System.Windows.Forms.LinkLabel lblVisit;
-        //processing for initializecomponents
         private void InitializeComponent()
         {
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(FormMain));
@@ -85,9 +83,8 @@ namespace Aoe2fix
             this.ResumeLayout(false);
             this.PerformLayout();
 
-        }//end InitializeComponent
+        }
 
-        //constructor for formmain
         public FormMain()
         {
             InitializeComponent();
